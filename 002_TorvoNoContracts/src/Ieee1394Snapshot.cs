@@ -1,0 +1,10 @@
+namespace TorvoNo.Contracts;
+
+/// <summary>
+/// Defaults describe an absent device: IsPresent false and Name empty.
+/// </summary>
+public sealed record Ieee1394Snapshot
+{
+    public bool IsPresent { get; init; }
+    public string Name { get; init; } = string.Empty;
+}
