@@ -9,5 +9,5 @@ public sealed record EventQuery
     public required DateTimeOffset To { get; init; } = DateTimeOffset.UtcNow;
     public IReadOnlyList<string>? Channels { get; init; }
     public IReadOnlyList<EventLevel>? Levels { get; init; }
-    public required int MaxEvents { get; init; } = 1000;
+    public int MaxEvents { get; init; } = 1000;
 }

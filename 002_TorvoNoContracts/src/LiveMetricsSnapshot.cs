@@ -8,7 +8,13 @@ public sealed record LiveMetricsSnapshot
 {
     public CpuLiveMetrics Cpu { get; init; } = new();
     public MemorySnapshot Memory { get; init; } = new();
-    public GpuLiveMetrics Gpu { get; init; } = new();
+    public GpuLiveMetrics Gpu { get; init; } = new()
+    {
+        VramUsagePercent = null,
+        CurrentUsagePercent = null,
+        CurrentTemperatureCelsius = null,
+        CurrentClockMHz = null,
+    };
     public IReadOnlyList<VolumeSnapshot> Volumes { get; init; } = [];
     public IReadOnlyList<SmartHealthInfo> Smart { get; init; } = [];
 }

@@ -78,7 +78,7 @@ public sealed record VolumeSnapshot
 public enum EventLevel
 {
     Verbose = 0,
-    Information = 1,
+    Informational = 1,
     Warning = 2,
     Error = 3,
     Critical = 4
