@@ -25,7 +25,7 @@ public sealed class GcpProvider
             var id = GetMetadata(client, "id");
 
             if (string.IsNullOrWhiteSpace(id))
-                return new GcpSnapshot { IsPresent = false };
+                return new GcpSnapshot { IsPresent = false, InstanceId = string.Empty, MachineType = string.Empty, Zone = string.Empty };
 
             return new GcpSnapshot
             {
@@ -37,7 +37,7 @@ public sealed class GcpProvider
         }
         catch { }
 
-        return new GcpSnapshot { IsPresent = false };
+        return new GcpSnapshot { IsPresent = false, InstanceId = string.Empty, MachineType = string.Empty, Zone = string.Empty };
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.Eventing.Reader;
 using TorvoNo.Contracts;
 using TorvoNo.Windows.Events.Security;
+using EventLevel = TorvoNo.Contracts.EventLevel;
 
 namespace TorvoNo.Windows.Events.EventLog;
 

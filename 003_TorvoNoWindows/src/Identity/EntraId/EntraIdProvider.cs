@@ -36,7 +36,7 @@ public sealed class EntraIdProvider
         }
         catch { }
 
-        return new EntraIdSnapshot { IsJoined = false };
+        return new EntraIdSnapshot { IsJoined = false, TenantName = string.Empty, TenantId = string.Empty };
     }
 
     private static bool ContainsYes(string output, string key)
