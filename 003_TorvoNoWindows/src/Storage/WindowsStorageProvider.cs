@@ -484,7 +484,7 @@ public sealed class WindowsStorageProvider : IStorageProvider
         return ids;
     }
 
-    private static IReadOnlyList<SmartSnapshot> GetSmartData()
+    internal static IReadOnlyList<SmartSnapshot> GetSmartData()
     {
         var smartData = new List<SmartSnapshot>();
 

@@ -25,7 +25,7 @@ public sealed class AwsProvider
             using var tokenRequest = new HttpRequestMessage
             {
                 Method = HttpMethod.Put,
-                RequestUri = new Uri($"{BaseUrl}/api/token")
+                RequestUri = CloudMetadataAddress.Resolve($"{BaseUrl}/api/token")
             };
 
             // Requests a token valid for 21600 seconds, which is 6 hours, far longer than this
@@ -75,7 +75,7 @@ public sealed class AwsProvider
             using var request = new HttpRequestMessage
             {
                 Method = HttpMethod.Get,
-                RequestUri = new Uri($"{BaseUrl}/meta-data/{path}")
+                RequestUri = CloudMetadataAddress.Resolve($"{BaseUrl}/meta-data/{path}")
             };
 
             request.Headers.Add("X-aws-ec2-metadata-token", token);

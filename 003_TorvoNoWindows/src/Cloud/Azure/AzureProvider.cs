@@ -28,7 +28,7 @@ public sealed class AzureProvider
             using var request = new HttpRequestMessage
             {
                 Method = HttpMethod.Get,
-                RequestUri = new Uri(MetadataUrl)
+                RequestUri = CloudMetadataAddress.Resolve(MetadataUrl)
             };
 
             // Azure's instance metadata service requires this header.

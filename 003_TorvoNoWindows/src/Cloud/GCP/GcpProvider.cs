@@ -50,7 +50,7 @@ public sealed class GcpProvider
             using var request = new HttpRequestMessage
             {
                 Method = HttpMethod.Get,
-                RequestUri = new Uri(BaseUrl + "/" + path)
+                RequestUri = CloudMetadataAddress.Resolve(BaseUrl + "/" + path)
             };
 
             // The metadata server requires this header on requests.

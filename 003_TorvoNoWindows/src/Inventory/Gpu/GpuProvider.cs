@@ -103,7 +103,7 @@ public sealed class GpuProvider
     /// <summary>
     /// Converts a CIM datetime string; null, blank or unparsable input gives null.
     /// </summary>
-    private static DateTimeOffset? ParseWmiDate(string? cimDateTime)
+    internal static DateTimeOffset? ParseWmiDate(string? cimDateTime)
     {
         if (string.IsNullOrWhiteSpace(cimDateTime))
         {
