@@ -44,6 +44,12 @@ public sealed class RotatingFileLoggerProvider : ILoggerProvider
 
     private void Rotate()
     {
+        if (_maxBackupFiles == 0)
+        {
+            File.Delete(_path);
+            return;
+        }
+
         File.Delete(_path + "." + _maxBackupFiles);
         for (int i = _maxBackupFiles - 1; i >= 1; i--)
         {
@@ -53,14 +59,7 @@ public sealed class RotatingFileLoggerProvider : ILoggerProvider
             }
         }
 
-        if (_maxBackupFiles > 0)
-        {
-            File.Move(_path, _path + ".1");
-        }
-        else
-        {
-            File.Delete(_path);
-        }
+        File.Move(_path, _path + ".1");
     }
 
     private sealed class RotatingFileLogger(RotatingFileLoggerProvider provider, string categoryName) : ILogger
