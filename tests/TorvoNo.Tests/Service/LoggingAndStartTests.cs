@@ -23,11 +23,10 @@ public sealed class LoggingAndStartTests
     {
         string path = WriteMegabyteLines(backups: 2, lines: 4);
 
-        Assert.Contains("line 4 ", File.ReadAllText(path));
+        Assert.Contains("[Information] Test: line 4 ", File.ReadAllText(path));
         Assert.Contains("line 3 ", File.ReadAllText(path + ".1"));
         Assert.Contains("line 2 ", File.ReadAllText(path + ".2"));
         Assert.False(File.Exists(path + ".3"));
-        Assert.Contains("[Information] Test: line 4", File.ReadAllText(path));
     }
 
     [Fact]
