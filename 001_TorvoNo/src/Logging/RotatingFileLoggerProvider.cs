@@ -7,7 +7,7 @@ namespace TorvoNo.Logging;
 /// <summary>
 /// Appends log lines to one file. Once the file has grown past maxSizeMb it moves to the backups
 /// path.1, path.2, ... (newest first), of which at most maxBackupFiles are kept; with 0 the full
-/// file is dropped.
+/// file is dropped. The file's folder is created when missing.
 /// </summary>
 public sealed class RotatingFileLoggerProvider : ILoggerProvider
 {
@@ -19,6 +19,7 @@ public sealed class RotatingFileLoggerProvider : ILoggerProvider
     public RotatingFileLoggerProvider(string path, int maxSizeMb, int maxBackupFiles)
     {
         _path = path;
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path))!);
         _maxSizeBytes = maxSizeMb * 1024L * 1024L;
         _maxBackupFiles = maxBackupFiles;
     }

@@ -8,7 +8,7 @@ public sealed class LoggingAndStartTests
 {
     private static string WriteMegabyteLines(int backups, int lines)
     {
-        string path = Path.Combine(TestSetup.NewTempDirectory(), "service.log");
+        string path = Path.Combine(TestSetup.NewTempDirectory(), "logs", "service.log");
         using var provider = new RotatingFileLoggerProvider(path, maxSizeMb: 1, maxBackupFiles: backups);
         ILogger logger = provider.CreateLogger("Test");
         for (int i = 1; i <= lines; i++)
