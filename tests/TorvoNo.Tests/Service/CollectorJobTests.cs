@@ -120,11 +120,14 @@ public sealed class CollectorJobTests(ServiceRunFixture run) : IClassFixture<Ser
     }
 
     [Fact]
-    public void Process_delivers_a_list_holding_this_process()
+    public void Process_delivers_a_list_holding_this_process_with_its_name()
     {
         JsonElement data = run.Envelope("Process").GetProperty("Data");
 
-        Assert.Contains(data.EnumerateArray(), p => p.GetProperty("ProcessId").GetInt32() == Environment.ProcessId);
+        using var self = System.Diagnostics.Process.GetCurrentProcess();
+
+        JsonElement entry = Assert.Single(data.EnumerateArray(), p => p.GetProperty("ProcessId").GetInt32() == Environment.ProcessId);
+        Assert.Equal(self.ProcessName, entry.GetProperty("Name").GetString());
     }
 
     [Fact]

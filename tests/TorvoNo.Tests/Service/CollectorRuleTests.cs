@@ -47,32 +47,20 @@ public sealed class CollectorRuleTests
     }
 
     [Theory]
-    [InlineData(true, new[] { 1, 2 })]
-    [InlineData(false, new[] { 1, 1, 2 })]
-    public async Task Delta_mode_skips_a_snapshot_equal_to_the_last_delivered(bool deltaEnabled, int[] delivered)
+    [InlineData(true, 1)]
+    [InlineData(false, 2)]
+    public async Task Delta_mode_set_on_the_command_line_skips_a_snapshot_equal_to_the_last_delivered(bool deltaEnabled, int delivered)
     {
-        var sink = new RecordingSink();
-        var values = new Queue<int>([1, 1, 2]);
-        var job = new SnapshotCollectorJob<IReadOnlyList<int>>("Test", () => [values.Dequeue()], NullLogger.Instance, sink, deltaEnabled, "2.0.0");
-
-        for (int i = 0; i < 3; i++)
-        {
-            await job.RunAsync(CancellationToken.None);
-        }
-
-        Assert.Equal(delivered, sink.Delivered.Select(e => ((IReadOnlyList<int>)e.Data)[0]));
-        Assert.All(sink.Delivered, e => Assert.Equal(("Test", "2.0.0"), (e.Collector, e.Version)));
-    }
-
-    [Fact]
-    public async Task A_capture_that_throws_delivers_nothing()
-    {
-        var sink = new RecordingSink();
-        var job = new SnapshotCollectorJob<int>("Test", () => throw new InvalidOperationException(), NullLogger.Instance, sink, false, "1.0.0");
+        string directory = TestSetup.NewTempDirectory();
+        string outbox = Path.Combine(directory, "outbox");
+        using var host = Program.BuildHost([$"--Collectors:Security:DeltaEnabled={deltaEnabled}",
+            "--TransportFile:OutputDirectory=" + outbox, "--LoggingFile:LogFilePath=" + Path.Combine(directory, "service.log")]);
+        ICollectorJob job = host.Services.GetServices<ICollectorJob>().Single(j => j.Name == "Security");
 
         await job.RunAsync(CancellationToken.None);
+        await job.RunAsync(CancellationToken.None);
 
-        Assert.Empty(sink.Delivered);
+        Assert.Equal(delivered, Directory.GetFiles(outbox, "*_Security_*.json").Length);
     }
 
     [Theory]

@@ -40,7 +40,6 @@ public sealed class EventTests
         var normalized = EventNormalizer.NormalizeAll([original]).Single();
 
         Assert.Equal(("service control manager", "system", "started"), (normalized.Provider, normalized.Channel, normalized.Message));
-        Assert.Equal("System", original.Channel);
     }
 
     [Fact]

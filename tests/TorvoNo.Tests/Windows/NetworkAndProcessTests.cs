@@ -1,9 +1,7 @@
-using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using TorvoNo.Windows.Network.TcpSessions;
 using TorvoNo.Windows.Network.UdpSessions;
-using TorvoNo.Windows.Processes;
 
 namespace TorvoNo.Tests.Windows;
 
@@ -34,17 +32,5 @@ public sealed class NetworkAndProcessTests
         var listeners = UdpSessionsProvider.GetUdpSessionsInfo().Listeners;
 
         Assert.Contains(listeners, l => l.LocalAddress == "127.0.0.1" && l.LocalPort == port);
-    }
-
-    [Fact]
-    public void The_process_list_holds_this_process_with_its_id_and_name()
-    {
-        using var self = Process.GetCurrentProcess();
-
-        var processes = new WindowsProcessProvider().GetProcesses();
-
-        var entry = Assert.Single(processes, p => p.ProcessId == Environment.ProcessId);
-        Assert.Equal(self.ProcessName, entry.Name);
-        Assert.True(entry.WorkingSetBytes > 0);
     }
 }

@@ -1,3 +1,5 @@
+using Microsoft.Extensions.DependencyInjection;
+using TorvoNo.Contracts;
 using TorvoNo.Windows.Common;
 using TorvoNo.Windows.Storage;
 
@@ -14,6 +16,20 @@ public sealed class StorageAndShellTests
 
         Assert.Equal((root.DriveFormat, root.TotalSize, "/"), (volume.FileSystem, volume.TotalBytes, volume.DriveLetter));
         Assert.InRange(volume.FreeBytes, 0, volume.TotalBytes);
+    }
+
+    [Fact]
+    public void Live_metrics_from_the_service_host_hold_the_root_volume()
+    {
+        string directory = TestSetup.NewTempDirectory();
+        using var host = Program.BuildHost(["--TransportFile:OutputDirectory=" + Path.Combine(directory, "outbox"),
+            "--LoggingFile:LogFilePath=" + Path.Combine(directory, "service.log")]);
+
+        var metrics = host.Services.GetRequiredService<ILiveMetricsProvider>().GetLiveMetrics();
+
+        var volume = Assert.Single(metrics.Volumes, v => v.Name == "/");
+        Assert.Equal(new DriveInfo("/").DriveFormat, volume.FileSystem);
+        Assert.True(volume.TotalBytes > 0);
     }
 
     [Fact]

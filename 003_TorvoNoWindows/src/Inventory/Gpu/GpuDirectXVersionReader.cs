@@ -38,7 +38,7 @@ internal static class GpuDirectXVersionReader
     {
         var hr = TryCreateDevice(AllFeatureLevels, out var featureLevel);
 
-        // Runtimes older than 11.1 reject an array containing the 12_x levels with E_INVALIDARG.
+        // Runtimes before Direct3D 11.3 (before Windows 10) reject an array containing the 12_x levels with E_INVALIDARG.
         if (hr == EInvalidArg)
         {
             hr = TryCreateDevice(AllFeatureLevels[2..], out featureLevel);
