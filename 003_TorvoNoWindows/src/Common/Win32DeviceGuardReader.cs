@@ -21,8 +21,10 @@ namespace TorvoNo.Windows.Common
                 searcher.Options = WmiQueryOptions.Default;
 
                 // Only the first returned object is read; the loop exits on its first iteration.
-                foreach (ManagementObject obj in searcher.Get())
+                using var results = searcher.Get();
+                foreach (ManagementObject obj in results)
                 {
+                    using var _ = obj;
                     return new Win32DeviceGuardInfo(
                         true,
                         Convert.ToUInt32(obj["VirtualizationBasedSecurityStatus"] ?? 0u),

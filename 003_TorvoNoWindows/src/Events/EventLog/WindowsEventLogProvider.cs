@@ -23,12 +23,13 @@ public sealed class WindowsEventLogProvider : IEventProvider
                 EventRecord? record;
                 // MaxEvents caps the total across all channels, so later channels get nothing once
                 // earlier ones fill the limit.
-                while ((record = reader.ReadEvent()) != null && results.Count < query.MaxEvents)
+                while (results.Count < query.MaxEvents && (record = reader.ReadEvent()) != null)
                 {
                     // A record that fails to map is skipped without stopping the rest of the
                     // channel.
                     try { results.Add(Map(record, channel)); }
                     catch { }
+                    finally { record.Dispose(); }
                 }
             }
             catch { }
@@ -54,7 +55,7 @@ public sealed class WindowsEventLogProvider : IEventProvider
             Channel = record.LogName ?? channel,
             Level = MapLevel(record.Level),
             Timestamp = record.TimeCreated.HasValue
-                ? new DateTimeOffset(record.TimeCreated.Value, TimeSpan.Zero)
+                ? new DateTimeOffset(record.TimeCreated.Value.ToUniversalTime(), TimeSpan.Zero)
                 : DateTimeOffset.UtcNow,
             MachineName = record.MachineName ?? string.Empty,
             User = record.UserId?.Value,

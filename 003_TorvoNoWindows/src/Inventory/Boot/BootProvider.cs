@@ -213,11 +213,11 @@ public sealed class BootProvider
 
             using var reader = new EventLogReader(query);
             using var record = reader.ReadEvent();
-            if (record?.Properties is null || record.Properties.Count == 0) return null;
+            if (record?.Properties is null || record.Properties.Count <= 5) return null;
 
-            // The first property is taken as the boot duration in milliseconds. For example, 32500
+            // The sixth property (BootTime) is the boot duration in milliseconds. For example, 32500
             // becomes 32.5 s; zero or negative gives null.
-            var durationMs = Convert.ToDouble(record.Properties[0].Value);
+            var durationMs = Convert.ToDouble(record.Properties[5].Value);
             return durationMs > 0 ? durationMs / 1000 : null;
         }
         catch

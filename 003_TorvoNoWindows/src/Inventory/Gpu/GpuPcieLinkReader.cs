@@ -8,7 +8,7 @@ namespace TorvoNo.Windows.Inventory.Gpu;
 internal static class GpuPcieLinkReader
 {
     private const uint DevPropTypeUInt32 = 7;
-    private static readonly Guid PciExpressFmtId = new("48f9b485-2eb1-4f59-9a1d-43c0890a2bf9");
+    private static readonly Guid PciExpressFmtId = new("3ab22e31-8264-4b4e-9af5-a8d2d8e33e62");
     private const uint DigcfDefault = 0x0000_0000;
 
     [DllImport("setupapi.dll", SetLastError = true)]
@@ -65,10 +65,10 @@ internal static class GpuPcieLinkReader
                 return (null, null);
             }
 
-            // Property ids 5 and 6 under this key set are read as generation and link width;
-            // either may be missing on its own, so each stays nullable.
-            var generation = ReadUInt32Property(deviceInfoSet, ref devInfoData, pid: 5);
-            var linkWidth = ReadUInt32Property(deviceInfoSet, ref devInfoData, pid: 6);
+            // Property ids 9 and 10 under this key set are the current link speed (1 = Gen1,
+            // 2 = Gen2, ...) and link width; either may be missing on its own, so each stays nullable.
+            var generation = ReadUInt32Property(deviceInfoSet, ref devInfoData, pid: 9);
+            var linkWidth = ReadUInt32Property(deviceInfoSet, ref devInfoData, pid: 10);
 
             return (
                 generation is null ? null : (int)generation.Value,

@@ -21,7 +21,7 @@ public sealed class ApplicationProvider
     {
         var applications = new List<ApplicationInfo>();
 
-        // One try wraps the whole scan, so a failure in any key ends the scan and keeps only the
+        // The outer try ends the scan only when an uninstall root itself fails, keeping the
         // applications added before it.
         try
         {
@@ -33,29 +33,36 @@ public sealed class ApplicationProvider
 
                 foreach (var subKeyName in root.GetSubKeyNames())
                 {
-                    using var appKey = root.OpenSubKey(subKeyName);
-                    if (appKey == null)
-                        continue;
-
-                    var displayName = appKey.GetValue("DisplayName")?.ToString() ?? string.Empty;
-                    // Entries without a display name are skipped.
-                    if (string.IsNullOrWhiteSpace(displayName))
-                        continue;
-
-                    var version = appKey.GetValue("DisplayVersion")?.ToString() ?? string.Empty;
-                    var publisher = appKey.GetValue("Publisher")?.ToString() ?? string.Empty;
-                    var installDateRaw = appKey.GetValue("InstallDate")?.ToString();
-                    var installDate = ParseInstallDate(installDateRaw);
-                    var installLocation = appKey.GetValue("InstallLocation")?.ToString() ?? string.Empty;
-
-                    applications.Add(new ApplicationInfo
+                    try
                     {
-                        Name = displayName,
-                        Version = version,
-                        Publisher = publisher,
-                        InstallDate = installDate,
-                        InstallLocation = installLocation
-                    });
+                        using var appKey = root.OpenSubKey(subKeyName);
+                        if (appKey == null)
+                            continue;
+
+                        var displayName = appKey.GetValue("DisplayName")?.ToString() ?? string.Empty;
+                        // Entries without a display name are skipped.
+                        if (string.IsNullOrWhiteSpace(displayName))
+                            continue;
+
+                        var version = appKey.GetValue("DisplayVersion")?.ToString() ?? string.Empty;
+                        var publisher = appKey.GetValue("Publisher")?.ToString() ?? string.Empty;
+                        var installDateRaw = appKey.GetValue("InstallDate")?.ToString();
+                        var installDate = ParseInstallDate(installDateRaw);
+                        var installLocation = appKey.GetValue("InstallLocation")?.ToString() ?? string.Empty;
+
+                        applications.Add(new ApplicationInfo
+                        {
+                            Name = displayName,
+                            Version = version,
+                            Publisher = publisher,
+                            InstallDate = installDate,
+                            InstallLocation = installLocation
+                        });
+                    }
+                    catch
+                    {
+                        // A key that cannot be read is skipped; the rest of the scan goes on.
+                    }
                 }
             }
         }

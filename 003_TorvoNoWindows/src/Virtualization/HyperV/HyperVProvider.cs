@@ -21,8 +21,10 @@ public sealed class HyperVProvider
 
             searcher.Options = WmiQueryOptions.Default;
 
-            foreach (ManagementObject obj in searcher.Get())
+            using var results = searcher.Get();
+            foreach (ManagementObject obj in results)
             {
+                using var _ = obj;
                 var manufacturer = obj["Manufacturer"]?.ToString() ?? string.Empty;
                 var model = obj["Model"]?.ToString() ?? string.Empty;
 
