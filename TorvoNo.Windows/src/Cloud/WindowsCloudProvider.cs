@@ -8,7 +8,6 @@ namespace TorvoNo.Windows.Cloud;
 
 [SupportedOSPlatform("windows")]
 public sealed class WindowsCloudProvider : ICloudProvider
-
 {
     /// <summary>
     /// Queries all three providers one after another; each can wait up to its own 300 ms timeout
@@ -16,14 +15,11 @@ public sealed class WindowsCloudProvider : ICloudProvider
     /// </summary>
     public CloudSnapshot GetCloud()
     {
-       
-        var snapshot = new CloudSnapshot
+        return new CloudSnapshot
         {
             Azure = AzureProvider.GetAzureInfo(),
             Aws = AwsProvider.GetAwsInfo(),
             Gcp = GcpProvider.GetGcpInfo()
         };
-
-        return snapshot;
     }
 }

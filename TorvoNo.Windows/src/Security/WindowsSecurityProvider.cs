@@ -35,7 +35,7 @@ public sealed class WindowsSecurityProvider : ISecurityProvider
         // The probes run concurrently, and each lambda writes only its own local, so no locking is
         // needed. Invoke returns only after all of them finish. If any probe throws, Invoke throws
         // an AggregateException and no snapshot is returned.
-        System.Threading.Tasks.Parallel.Invoke(
+        Parallel.Invoke(
             () => tpm = TpmProvider.GetTpmInfo(),
             () => bitLocker = BitLockerProvider.GetBitLockerInfo(),
             () => defender = DefenderProvider.GetDefenderInfo(),

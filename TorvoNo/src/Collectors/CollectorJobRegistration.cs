@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
 using TorvoNo.Configuration;
 using TorvoNo.Contracts;
 using TorvoNo.Pipeline;
@@ -50,10 +52,10 @@ internal static class CollectorJobRegistration
 		services.AddSingleton<ICollectorJob>(static sp =>
 		{
 			IEventProvider provider = sp.GetRequiredService<IEventProvider>();
-			Microsoft.Extensions.Options.IOptions<Dictionary<string, CollectorOptions>> collectorOptions =
-				sp.GetRequiredService<Microsoft.Extensions.Options.IOptions<Dictionary<string, CollectorOptions>>>();
-			Microsoft.Extensions.Logging.ILogger logger = sp
-				.GetRequiredService<Microsoft.Extensions.Logging.ILoggerFactory>()
+			IOptions<Dictionary<string, CollectorOptions>> collectorOptions =
+				sp.GetRequiredService<IOptions<Dictionary<string, CollectorOptions>>>();
+			ILogger logger = sp
+				.GetRequiredService<ILoggerFactory>()
 				.CreateLogger("Collector.Event");
 			IPipelineSink sink = sp.GetRequiredService<IPipelineSink>();
 			// Delta mode is off when no "Event" entry is configured. It is fixed when the job is
@@ -103,12 +105,12 @@ internal static class CollectorJobRegistration
 			// The provider is resolved once, when the job singleton is built. Every later capture
 			// reuses that same instance.
 			TProvider provider = sp.GetRequiredService<TProvider>();
-			Microsoft.Extensions.Logging.ILogger logger = sp
-				.GetRequiredService<Microsoft.Extensions.Logging.ILoggerFactory>()
+			ILogger logger = sp
+				.GetRequiredService<ILoggerFactory>()
 				.CreateLogger("Collector." + name);
 			IPipelineSink sink = sp.GetRequiredService<IPipelineSink>();
 			// A collector name with no options entry gets delta disabled rather than an error.
-			bool deltaEnabled = sp.GetRequiredService<Microsoft.Extensions.Options.IOptions<Dictionary<string, CollectorOptions>>>().Value
+			bool deltaEnabled = sp.GetRequiredService<IOptions<Dictionary<string, CollectorOptions>>>().Value
 				.TryGetValue(name, out CollectorOptions? options) && options.DeltaEnabled;
 			return new SnapshotCollectorJob<TSnapshot>(
 				name,
@@ -125,7 +127,6 @@ internal static class CollectorJobRegistration
 /// Cross-thread urgent-collection signal. Callers request an immediate
 /// collection run; the collector scheduling loop awaits the signal.
 /// </summary>
-
 public sealed class CollectorRefreshSignal
 {
 	// Semaphore-based so the signal re-arms after each wait rather than

@@ -48,7 +48,7 @@ public sealed class WindowsEventLogProvider : IEventProvider
 
     private static SystemEvent Map(EventRecord record, string channel)
     {
-        var evt = new SystemEvent
+        return new SystemEvent
         {
             EventId = record.Id,
             Provider = record.ProviderName ?? string.Empty,
@@ -63,7 +63,6 @@ public sealed class WindowsEventLogProvider : IEventProvider
             Message = TryFormat(record),
             RawXml = record.ToXml()
         };
-        return evt;
     }
 
     private static string TryFormat(EventRecord record)

@@ -10,7 +10,7 @@ public sealed class BatteryProvider
     /// Only the first battery is reported. No rows, or a failed query, gives IsPresent = false with
     /// every other field left at its default.
     /// </summary>
-    public static TorvoNo.Contracts.BatterySnapshot GetBatteryInfo()
+    public static BatterySnapshot GetBatteryInfo()
     {
         try
         {
@@ -20,7 +20,7 @@ public sealed class BatteryProvider
 
             foreach (ManagementObject mo in searcher.Get())
             {
-                return new TorvoNo.Contracts.BatterySnapshot
+                return new BatterySnapshot
                 {
                     IsPresent = true,
                     Name = mo["Name"]?.ToString() ?? string.Empty,
@@ -36,7 +36,7 @@ public sealed class BatteryProvider
             // Win32_Battery is absent on desktops/VMs; fall through and report “no battery”.
         }
 
-        return new TorvoNo.Contracts.BatterySnapshot { IsPresent = false };
+        return new BatterySnapshot { IsPresent = false };
     }
 
     private static int ToInt(object value)

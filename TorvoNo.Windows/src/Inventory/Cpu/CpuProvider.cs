@@ -170,9 +170,8 @@ public sealed class CpuProvider
             
             foreach (var obj in searcher.Get())
             {
-                var mo = (ManagementObject)obj;
                 // Uses only the first row; no rows or a failure gives false.
-                return Convert.ToBoolean(mo["HypervisorPresent"] ?? false);
+                return Convert.ToBoolean(obj["HypervisorPresent"] ?? false);
             }
         }
         catch

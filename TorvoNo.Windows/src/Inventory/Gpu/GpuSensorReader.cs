@@ -30,7 +30,7 @@ internal static class GpuSensorReader
 
         // Bounded wait on the shared lock so a slow update elsewhere makes this return null
         // instead of blocking; the same lock must guard every hardware Update call.
-        if (!System.Threading.Monitor.TryEnter(
+        if (!Monitor.TryEnter(
                 HardwareMonitorAccessor.UpdateLock,
                 HardwareMonitorAccessor.LockTimeout))
             return null;
@@ -56,13 +56,13 @@ internal static class GpuSensorReader
         {
             // Reached after the return inside try as well, so the lock is released on every path
             // that acquired it.
-            System.Threading.Monitor.Exit(HardwareMonitorAccessor.UpdateLock);
+            Monitor.Exit(HardwareMonitorAccessor.UpdateLock);
         }
 
         return null;
     }
 
-    private static bool IsGpu(LibreHardwareMonitor.Hardware.HardwareType type) =>
+    private static bool IsGpu(HardwareType type) =>
         type is HardwareType.GpuNvidia or HardwareType.GpuAmd or HardwareType.GpuIntel;
 
     private static GpuSensorData ReadSensors(IHardware gpu)
