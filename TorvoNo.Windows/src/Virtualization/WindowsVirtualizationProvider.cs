@@ -12,31 +12,19 @@ namespace TorvoNo.Windows.Virtualization;
 /// Runs all five checks independently, so more than one family can be reported present at once.
 /// </summary>
 [SupportedOSPlatform("windows")]
-
-public sealed class WindowsVirtualizationProvider
-    : IVirtualizationProvider
+public sealed class WindowsVirtualizationProvider : IVirtualizationProvider
 {
     /// <summary>
     /// Each provider issues its own WMI query and never throws, so one failing check does not stop
     /// the others.
     /// </summary>
     public VirtualizationSnapshot GetVirtualization()
-
         => new()
         {
-            HyperV =
-                HyperVProvider.GetHyperVInfo(),
-
-            VMware =
-                VMwareProvider.GetVMwareInfo(),
-
-            VirtualBox =
-                VirtualBoxProvider.GetVirtualBoxInfo(),
-
-            Kvm =
-                KvmProvider.GetKvmInfo(),
-
-            Proxmox =
-                ProxmoxProvider.GetProxmoxInfo()
+            HyperV = HyperVProvider.GetHyperVInfo(),
+            VMware = VMwareProvider.GetVMwareInfo(),
+            VirtualBox = VirtualBoxProvider.GetVirtualBoxInfo(),
+            Kvm = KvmProvider.GetKvmInfo(),
+            Proxmox = ProxmoxProvider.GetProxmoxInfo()
         };
 }

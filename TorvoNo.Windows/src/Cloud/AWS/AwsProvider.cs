@@ -1,7 +1,6 @@
 using System.Net.Http;
 using System.Runtime.Versioning;
 using TorvoNo.Contracts;
- 
 
 namespace TorvoNo.Windows.Cloud.AWS;
 [SupportedOSPlatform("windows")]

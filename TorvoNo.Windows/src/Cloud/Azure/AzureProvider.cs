@@ -3,20 +3,17 @@ using System.Runtime.Versioning;
 using System.Text.Json;
 using TorvoNo.Contracts;
 
-
 namespace TorvoNo.Windows.Cloud.Azure;
 /// <summary>
 /// Presence means the endpoint answered with success and a body that parsed with a compute object.
 /// </summary>
 [SupportedOSPlatform("windows")]
-
 public sealed class AzureProvider
 {
     private const string MetadataUrl =
         "http://169.254.169.254/metadata/instance?api-version=2021-02-01";
 
     public static AzureSnapshot GetAzureInfo()
-
     {
         try
         {
@@ -51,7 +48,6 @@ public sealed class AzureProvider
                 VmId = GetString(compute, "vmId"),
                 VmSize = GetString(compute, "vmSize"),
                 Location = GetString(compute, "location"),
-
             };
         }
         catch { }

@@ -1,6 +1,5 @@
 using TorvoNo.Contracts;
 
-
 namespace TorvoNo.Windows.Processes.Security
 {
     /// <summary>
